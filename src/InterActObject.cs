@@ -732,7 +732,7 @@ public class InterActObject : SaveAbleClass
 
     }
 
-    public void advancePlayHead(bool istestrun, bool isLogicLink=false, bool logicval = false) 
+    public void advancePlayHead(bool istestrun = false, bool isLogicLink=false, bool logicval = false) 
     {
         List<DialogNode> children = new List<DialogNode>();
         
