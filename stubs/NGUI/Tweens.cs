@@ -8,24 +8,24 @@ public abstract class UITweener : MonoBehaviour
 {
 	public float duration = 1f;
 	float factor;
-	int direction;
+	AnimationOrTween.Direction direction = AnimationOrTween.Direction.Toggle;
 
 	public void Play(bool forward)
 	{
-		direction = forward ? 1 : -1;
+		direction = forward ? AnimationOrTween.Direction.Forward : AnimationOrTween.Direction.Reverse;
 		enabled = true;
 	}
 
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
 
-	void Start() { if (direction == 0) enabled = false; }
+	void Start() { if (direction == AnimationOrTween.Direction.Toggle) enabled = false; }
 
 	void Update()
 	{
-		factor = Mathf.Clamp01(factor + direction * (duration > 0f ? Time.deltaTime / duration : 1f));
+		factor = Mathf.Clamp01(factor + (int)direction * (duration > 0f ? Time.deltaTime / duration : 1f));
 		Apply(factor);
-		if (factor == (direction > 0 ? 1f : 0f)) enabled = false;
+		if (factor == (direction == AnimationOrTween.Direction.Forward ? 1f : 0f)) enabled = false;
 	}
 
 	protected abstract void Apply(float f);
