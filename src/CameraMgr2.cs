@@ -508,9 +508,7 @@ public class CameraMgr2 : MonoBehaviour {
 		// Only runs while the camera is pulled in by occlusion. If the full distance is clear
 		// again, the camera returns to it using the slower DistanceResumeSmooth.
 		if(_desiredDistance < _preOccludedDistance) {
-			// This test position multiplies the yaw by RotationSpeed, unlike the live position,
-			// which uses _rotationOffset unscaled.
-			Vector3 pos = CalculatePosition(_preOccludedDistance, _rotationOffset * RotationSpeed);
+			Vector3 pos = CalculatePosition(_preOccludedDistance, _rotationOffset);
 			
 			float nearestDist = CheckCameraPoints(_targetTrans.position, pos);
 			

@@ -131,8 +131,8 @@ public class InterActObject : SaveAbleClass
         {
            foreach(varMap v in varList) 
             {
-                // Only non-zero values are written. Load never resets first, so a variable missing
-                // from the string keeps whatever value it already holds.
+                // Only non-zero values are written. Load resets first, so a variable missing
+                // from the string reads 0.
                 if (v.value != 0) //only save values other than 0;
                 {
                     // Each entry has the form ID#value%. For example, ID 3 with value 7 and ID 5
@@ -162,11 +162,10 @@ public class InterActObject : SaveAbleClass
                 if (curvar.Length > 0) 
                 {
                     string[] splitvar = curvar.Split('#');
-                    if (splitvar.Length > 0) 
+                    // An entry with no '#' splits into one piece and is skipped.
+                    if (splitvar.Length > 1) 
                     {
                         valid0 = int.TryParse(splitvar[0], out tempID);
-                        // An entry with no '#' splits into one piece, so reading index 1 here
-                        // throws.
                         valid1 = int.TryParse(splitvar[1], out tempval);
                         if (valid0 && valid1) 
                         {
@@ -216,7 +215,7 @@ public class InterActObject : SaveAbleClass
         // varList is read without a null check. Load assumes the list has been assigned.
         if (varList.Count > 0) {
             _keyString = GetSaveKey();
-            
+            resetVars();
             if (PlayerPrefs.HasKey(_keyString)) {
                 string s = PlayerPrefs.GetString(_keyString);
                 deSerialize(s);

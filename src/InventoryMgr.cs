@@ -101,10 +101,7 @@ public class InventoryMgr : SaveAbleClass
     public override void Load() 
     {
         _keyString = GameMgr.Inst.gamename + "_inventory";
-        if (PlayerPrefs.HasKey(_keyString)) 
-        {
-            _inv = PlayerPrefs.GetInt(_keyString) ;
-        }
+        _inv = PlayerPrefs.GetInt(_keyString) ;
     }
 
     public override void Clear()

@@ -62,8 +62,8 @@ public class ItemPickup : SaveAbleClass
 
 	public override void Save()
 	{
-		// Only a picked-up state is ever written; an untouched item leaves no key, and Load then
-		// keeps its current state.
+		// Only a picked-up state is ever written; an untouched item leaves no key, which Load
+		// reads as not picked.
 		if (_hasBeenPickedUp != 1) {
 			return;
 		}
@@ -75,10 +75,6 @@ public class ItemPickup : SaveAbleClass
 	public override void Load()
 	{
 		UpdateKey();
-		if (!PlayerPrefs.HasKey(_keyString)) {
-			return;
-		}
-
 		_hasBeenPickedUp = PlayerPrefs.GetInt(_keyString);
 		
 		// Load may run after a pickup tween; setting scale directly sets the final look without

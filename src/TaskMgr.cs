@@ -80,12 +80,8 @@ public class TaskMgr : SaveAbleClass
 
 	public override void Load()
 	{
-		if (PlayerPrefs.HasKey(EnabledKey)) {
-			_enabled = PlayerPrefs.GetInt(EnabledKey);
-		}
-		if (PlayerPrefs.HasKey(CompletedKey)) {
-			_completed = PlayerPrefs.GetInt(CompletedKey);
-		}
+		_enabled = PlayerPrefs.GetInt(EnabledKey);
+		_completed = PlayerPrefs.GetInt(CompletedKey);
 	}
 
 	public override void Clear()
