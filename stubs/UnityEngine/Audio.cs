@@ -1,7 +1,11 @@
 // Stand-in for UnityEngine's AudioSource, AudioClip and AudioListener: playback state only; no sound is made.
 namespace UnityEngine
 {
-	public class AudioClip : Object { }
+	public class AudioClip : Object
+	{
+		// Seconds; 0 stands for a clip of unknown length, which plays until Stop.
+		public float length;
+	}
 
 	public class AudioSource : Behaviour
 	{
@@ -9,19 +13,21 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool loop, playOnAwake = true;
 		bool _playing;
+		float _start;
 
 		// The clip last given to PlayOneShot (stand-in: lets the host and tests hear what was played).
 		public AudioClip lastOneShot { get; private set; }
 
-		// Clips have no length here, so a source with a clip plays until Stop, or while it stays enabled on an active object.
-		public bool isPlaying => _playing && enabled && gameObject.activeInHierarchy;
+		// A source plays its clip's length (looping or length 0: until Stop) while it stays enabled on an active object.
+		public bool isPlaying => _playing && enabled && gameObject.activeInHierarchy
+			&& (loop || clip.length <= 0f || Time.time - _start < clip.length / pitch);
 
 		void Awake()
 		{
 			if (playOnAwake) Play();
 		}
 
-		public void Play() => _playing = clip != null;
+		public void Play() { _playing = clip != null; _start = Time.time; }
 		public void Stop() => _playing = false;
 		public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
 		public void PlayOneShot(AudioClip clip, float volumeScale) => lastOneShot = clip;
