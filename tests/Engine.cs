@@ -6,7 +6,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from an empty engine with PlayerPrefs in a temporary file.
+/// Each test starts from an empty engine with PlayerPrefs in a temporary file. Job tests load the host's
+/// scenes as the host does and play them with the host's commands.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
@@ -36,4 +37,29 @@ public abstract class EngineTest : IDisposable
 	{
 		for (int i = 0; i < Mathf.RoundToInt(seconds * 30f); i++) Engine.Frame();
 	}
+
+	/// <summary>Runs host commands and returns what they printed.</summary>
+	protected static string Play(params string[] commands)
+	{
+		var output = new StringWriter();
+		foreach (string c in commands) Commands.Run(c, output);
+		return output.ToString();
+	}
+
+	/// <summary>The host's start: the splash scene, which hands over to the level with its start menu.</summary>
+	protected static void StartLevel()
+	{
+		Scenes.Register();
+		Engine.LoadScene(Scenes.Splash);
+		Play("wait 14");
+	}
+
+	/// <summary>A new game from the start menu, through the intro, with the inventory closed again.</summary>
+	protected static void NewGame()
+	{
+		StartLevel();
+		Play("button START_Newgamebutton", "wait 1.2", "button PMT_Confirmbutton", "wait 9", "button inventory_close_btn", "wait 1");
+	}
+
+	protected static T Find<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
 }

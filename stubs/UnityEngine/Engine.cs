@@ -55,6 +55,9 @@ namespace UnityEngine
 			loading = null; building = false; QuitRequested = false;
 			Time.time = 0f;
 			Input.Clear();
+			Screen.SetResolution(1280, 720, false);
+			QualitySettings.level = -1;
+			AudioListener.volume = 1f;
 			PlayerPrefs.ReadFile();
 		}
 

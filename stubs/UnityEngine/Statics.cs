@@ -165,7 +165,7 @@ namespace UnityEngine
 	public static class QualitySettings
 	{
 		static string[] _names;
-		static int level = -1;
+		internal static int level = -1;
 
 		public static string[] names { get { return _names ?? (_names = Array.FindAll(ProjectSettings.Read("Quality.txt"), n => n.Trim() != "")); } }
 		public static int GetQualityLevel() { return level < 0 ? names.Length - 1 : level; }
