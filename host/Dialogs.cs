@@ -18,7 +18,7 @@ static class Dialogs
 			.E(3, 6, "0").E(4, 8, "3").E(5, 8, "4").E(6, 8, "5").E(7, 8, "6").E(8, 8, "7").E(9, 8, "8").E(10, 8, "9")
 			.N(11, Say, "TOM_THANKS", true).N(12, End)
 			.E(20, 1, "1", 1).N(21, Logic, "1", f1: 1, f2: 2).N(22, Say, "TOM_HELLO", true).N(23, Say, "TOM_AGAIN", true)
-			.N(30, Choice, "TOM_CHOICE_TASK").N(31, Choice, "TOM_CHOICE_CHAT").N(32, Choice, "TOM_CHOICE_BYE", true)
+			.N(30, Choice, "TOM_CHOICE_TASK", f1: 5).N(31, Choice, "TOM_CHOICE_CHAT").N(32, Choice, "TOM_CHOICE_BYE", true)
 			.E(40, 3, "interact").E(41, 5, "0").E(42, 7, "1", wait: true).N(43, Say, "TOM_TASK", true).N(44, End)
 			.N(50, Say, "MYA_CHAT").E(51, 0, "5", 2).E(52, 9, "1").E(53, 7, "2", wait: true).N(54, Say, "TOM_CHAT", true).N(55, End)
 			.N(60, End)
