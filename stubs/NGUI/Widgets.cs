@@ -20,15 +20,12 @@ public class UIButton : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public int maxPerLine;
 
-	// Active children in child order fill a line (a row, or a column when vertical) and start
-	// the next one after maxPerLine cells (0: no limit); z is kept.
+	// Active children in child order fill a row and start the next one after maxPerLine cells
+	// (0: no limit); z is kept.
 	public void Reposition()
 	{
 		int x = 0, y = 0;
@@ -37,9 +34,7 @@ public class UIGrid : MonoBehaviour
 			Transform c = transform.GetChild(i);
 			if (!c.gameObject.activeSelf) continue;
 			float z = c.localPosition.z;
-			c.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
+			c.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
 			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; y++; }
 		}
 	}

@@ -40,8 +40,6 @@ namespace UnityEngine
 
 		public AnimationClip GetClip(string name) => this[name]?.clip;
 
-		public bool Play() => _clip != null && Play(_clip.name);
-
 		public bool Play(string animation)
 		{
 			AnimationState s = this[animation];

@@ -28,7 +28,6 @@ namespace UnityEngine
 		}
 
 		public void Play() { _playing = clip != null; _start = Time.time; }
-		public void Stop() => _playing = false;
 		public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
 		public void PlayOneShot(AudioClip clip, float volumeScale) => lastOneShot = clip;
 	}

@@ -28,7 +28,6 @@ namespace UnityEngine
 	{
 		internal string scene;
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0.9f; } }
 		public bool allowSceneActivation { get; set; } = true;
 	}
 }

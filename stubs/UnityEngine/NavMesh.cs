@@ -4,7 +4,6 @@ namespace UnityEngine
 	public struct NavMeshHit
 	{
 		public Vector3 position;
-		public float distance;
 		public bool hit;
 	}
 
@@ -39,8 +38,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 velocity => enabled ? _velocity : Vector3.zero;
-
-		public float remainingDistance => _moving ? Vector3.Distance(transform.position, _destination) : 0f;
 
 		public bool SetDestination(Vector3 target)
 		{

@@ -53,7 +53,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1f;
 		public int cullingMask = -1;
 	}
 
