@@ -38,12 +38,10 @@ public abstract class EngineTest : IDisposable
 		for (int i = 0; i < Mathf.RoundToInt(seconds * 30f); i++) Engine.Frame();
 	}
 
-	/// <summary>Runs host commands and returns what they printed.</summary>
-	protected static string Play(params string[] commands)
+	/// <summary>Runs host commands, as the host runs typed lines.</summary>
+	protected static void Play(params string[] commands)
 	{
-		var output = new StringWriter();
-		foreach (string c in commands) Commands.Run(c, output);
-		return output.ToString();
+		foreach (string c in commands) Commands.Run(c, TextWriter.Null);
 	}
 
 	/// <summary>The host's start: the splash scene, which hands over to the level with its start menu.</summary>
@@ -60,6 +58,8 @@ public abstract class EngineTest : IDisposable
 		StartLevel();
 		Play("button START_Newgamebutton", "wait 1.2", "button PMT_Confirmbutton", "wait 9", "button inventory_close_btn", "wait 1");
 	}
+
+	protected static InputMgr.InputState State { get { return InputMgr.Inst.GetInputState(); } }
 
 	protected static T Find<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
 }

@@ -83,7 +83,7 @@ public class MenuTests : EngineTest
 	{
 		NewGame();
 		Play("button MenuButton", "wait 1");
-		Assert.Equal(InputMgr.InputState.MenuLook, InputMgr.Inst.GetInputState());
+		Assert.Equal(InputMgr.InputState.MenuLook, State);
 		Play("button RST_Resumegamebutton", "wait 2", "clickat 3 0 -4", "wait 2");
 		Assert.Null(GameObject.Find("MenuRestart"));
 		Assert.True(Vector3.Distance(new Vector3(3f, 0f, -4f), KyaraController.Inst.transform.position) < 0.1f);

@@ -4,7 +4,6 @@ using Xunit;
 public class PlayTests : EngineTest
 {
 	static string Text(string label) { return Find<UILabel>(label).text; }
-	static InputMgr.InputState State { get { return InputMgr.Inst.GetInputState(); } }
 	static Vector3 PlayerPos { get { return KyaraController.Inst.transform.position; } }
 	static void Near(float x, float z, Vector3 p) { Assert.True(Mathf.Abs(p.x - x) < 0.3f && Mathf.Abs(p.z - z) < 0.3f, p.ToString()); }
 

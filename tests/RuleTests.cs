@@ -26,37 +26,3 @@ public class GameMgrFlagTests : EngineTest
 		Assert.Equal(1 << 30, PlayerPrefs.GetInt(mgr.gamename + "_events0"));
 	}
 }
-
-public class TelePortTargetTests : EngineTest
-{
-	[Fact]
-	public void PlayerEnteringTheTriggerEnablesTheSphereOfItsTarget()
-	{
-		MapSphere sphere = null;
-		GameObject player = null;
-		Load(() =>
-		{
-			new GameObject("GameMgr").AddComponent<GameMgr>();
-			sphere = new GameObject("sphere").AddComponent<MapSphere>();
-			sphere.Target = MapSphere.MapTarget.LionShores;
-			var marker = new GameObject("Marker");
-			marker.AddComponent<MeshRenderer>();
-			marker.transform.parent = sphere.transform;
-			var target = new GameObject("ShoreTarget").AddComponent<TelePortTarget>();
-			target.Target = MapSphere.MapTarget.LionShores;
-			target.transform.position = new Vector3(10f, 0f, 5f);
-			player = new GameObject("Player");
-			player.tag = "Player";
-			player.AddComponent<BoxCollider>();
-		});
-
-		Run(0.1f);
-		Assert.Equal(new Vector3(10f, 0f, 5f), sphere.TargetPos);
-		Assert.False(sphere.IsEnabled);
-
-		player.transform.position = new Vector3(10f, 0f, 5f);
-		Run(0.1f);
-		Assert.True(sphere.IsEnabled);
-		Assert.Equal(1, PlayerPrefs.GetInt(GameMgr.Inst.gamename + "_ShoreTarget_teleport"));
-	}
-}

@@ -14,7 +14,7 @@ public class SaveTests : EngineTest
 	static void Talk(string at, params string[] then)
 	{
 		Play("clickat " + at);
-		for (int i = 0; i < 300 && InputMgr.Inst.GetInputState() != InputMgr.InputState.InDialog; i++) Play("wait 0.1");
+		for (int i = 0; i < 300 && State != InputMgr.InputState.InDialog; i++) Play("wait 0.1");
 		Play(then);
 	}
 
@@ -48,11 +48,11 @@ public class SaveTests : EngineTest
 		Assert.Equal(0, Find<InterActObject>("Tom").getVarValue(1));
 		Assert.True(GameObject.Find("Flower").GetComponent<Collider>().enabled);
 		Assert.Equal(Vector3.zero, KyaraController.Inst.transform.position);
-		Assert.Equal(InputMgr.InputState.PlayIntro, InputMgr.Inst.GetInputState());
+		Assert.Equal(InputMgr.InputState.PlayIntro, State);
 		Play("wait 1");
 		Assert.True(Find<Animation>("Main Camera").IsPlaying("cam_intro"));
 		Play("wait 7");
-		Assert.Equal(InputMgr.InputState.ShowInventory, InputMgr.Inst.GetInputState());
+		Assert.Equal(InputMgr.InputState.ShowInventory, State);
 		Assert.NotNull(GameObject.Find("inventory_close_btn"));
 	}
 

@@ -6,7 +6,6 @@ public class WorldTests : EngineTest
 {
 	static Transform Cam { get { return Camera.main.transform; } }
 	static Vector3 Player { get { return KyaraController.Inst.transform.position; } }
-	static InputMgr.InputState State { get { return InputMgr.Inst.GetInputState(); } }
 	static float CamDistance(float height) { return Vector3.Distance(Cam.position, Player + Vector3.up * height); }
 	static bool Shown(string name) { return Find<Renderer>(name).enabled; }
 	static string Mat(string name) { return Find<Renderer>(name).sharedMaterial.name; }
@@ -21,7 +20,7 @@ public class WorldTests : EngineTest
 		Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + ", got " + actual);
 	}
 
-	/// <summary>Scrolling out shows the map with the player's marker; a visited target's sphere teleports, an unvisited one does nothing; scrolling in (once the map is up) hides it.</summary>
+	// Scrolling out shows the map with the player's marker; a visited target's sphere teleports, an unvisited one does nothing; scrolling in (once the map is up) hides it.
 	[Fact]
 	public void MapShowsThePlayerAndTeleportsOnlyToVisitedTargets()
 	{
@@ -47,7 +46,7 @@ public class WorldTests : EngineTest
 		Assert.Equal(InputMgr.InputState.Normal, State);
 	}
 
-	/// <summary>The camera follows the player, zooms in and out with the wheel (not on to the map at once), turns by right-drag and arrow keys, and a wall pulls it in.</summary>
+	// The camera follows the player, zooms in and out with the wheel (not on to the map at once), turns by right-drag and arrow keys, and a wall pulls it in.
 	[Fact]
 	public void CameraFollowsZoomsTurnsAndIsPulledInByAWall()
 	{
@@ -71,7 +70,7 @@ public class WorldTests : EngineTest
 		Assert.True(Cam.position.z > -24.5f);
 	}
 
-	/// <summary>Once turned, a camera pulled in by the wall goes back out when the player steps clear of it.</summary>
+	// Once turned, a camera pulled in by the wall goes back out when the player steps clear of it.
 	[Fact]
 	public void TurnedCameraReturnsToItsDistanceOnceTheWallIsClear()
 	{
@@ -83,7 +82,7 @@ public class WorldTests : EngineTest
 		Assert.Equal(30, CamDistance(1f), 1.0);
 	}
 
-	/// <summary>Holding both buttons swaps the NPCs' materials to the highlight ones; releasing swaps them back.</summary>
+	// Holding both buttons swaps the NPCs' materials to the highlight ones; releasing swaps them back.
 	[Fact]
 	public void BothButtonsHighlightTheNpcs()
 	{
@@ -97,7 +96,7 @@ public class WorldTests : EngineTest
 		Assert.Equal("catmoufobjects1 (Instance)", Mat("FlowerMesh"));
 	}
 
-	/// <summary>Entering the house's trigger plays its disappear state and lights the player by the interior light; leaving plays appear.</summary>
+	// Entering the house's trigger plays its disappear state and lights the player by the interior light; leaving plays appear.
 	[Fact]
 	public void BuildingOpensWhileThePlayerIsInside()
 	{
@@ -117,7 +116,7 @@ public class WorldTests : EngineTest
 		Assert.True(Find<Collider>("house1camera").enabled);
 	}
 
-	/// <summary>The sea grows quieter and the wind louder as the player climbs.</summary>
+	// The sea grows quieter and the wind louder as the player climbs.
 	[Fact]
 	public void AmbientSoundFollowsThePlayersHeight()
 	{
@@ -131,7 +130,7 @@ public class WorldTests : EngineTest
 		Assert.Equal(0.41f, a[1].volume, 2);
 	}
 
-	/// <summary>The elder's dialog ends the game: fade, end clip, constellation, RIP label, credits; then the menu button brings the menu back.</summary>
+	// The elder's dialog ends the game: fade, end clip, constellation, RIP label, credits; then the menu button brings the menu back.
 	[Fact]
 	public void EndGameRunsToTheCreditsAndBackToTheMenu()
 	{
@@ -174,7 +173,7 @@ public class WorldTests : EngineTest
 		Assert.NotNull(GameObject.Find("MusicandSound"));
 	}
 
-	/// <summary>FaceCamera, Rotayshun, AutoDestruct, AutoDestructRender and UIViewport in the level.</summary>
+	// FaceCamera, Rotayshun, AutoDestruct, AutoDestructRender and UIViewport in the level.
 	[Fact]
 	public void SceneEffectsDoTheirWork()
 	{

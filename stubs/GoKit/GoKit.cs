@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum GoEaseType { Linear, QuadIn, QuadOut, QuadInOut, SineInOut, BackIn, BackOut }
+public enum GoEaseType { Linear, QuadIn, QuadOut, SineInOut, BackIn, BackOut }
 
 public enum GoLoopType { RestartFromBeginning, PingPong }
 
@@ -138,7 +138,6 @@ public class GoTween : AbstractGoTween
 		{
 			case GoEaseType.QuadIn: return t * t;
 			case GoEaseType.QuadOut: return t * (2f - t);
-			case GoEaseType.QuadInOut: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
 			case GoEaseType.SineInOut: return 0.5f * (1f - (float)Math.Cos(Math.PI * t));
 			case GoEaseType.BackIn: return t * t * ((s + 1f) * t - s);
 			case GoEaseType.BackOut: t -= 1f; return t * t * ((s + 1f) * t + s) + 1f;
