@@ -10,19 +10,20 @@ static class Dialogs
 	const dialognodetype Root = dialognodetype.ROOT, Say = dialognodetype.SPEAK, End = dialognodetype.END,
 		Logic = dialognodetype.LOGIC, Choice = dialognodetype.USERCHOICE;
 
-	// Tom: asks for a flower, counts visits, tells his mood and rewards the flower with shells (items 3 to 9).
+	// Tom: asks for a flower, counts visits, tells his mood once and rewards the flower with shells (items 3 to 9),
+	// then takes it and Mya is so happy that she walks on her hands (notification 3).
 	public static void Tom(InterActObject o)
 	{
 		new Tree(o, "visits", "mood")
 			.N(1, Root).N(2, Logic, "2", f2: 6)
 			.E(3, 6, "0").E(4, 8, "3").E(5, 8, "4").E(6, 8, "5").E(7, 8, "6").E(8, 8, "7").E(9, 8, "8").E(10, 8, "9")
-			.N(11, Say, "TOM_THANKS", true).N(12, End)
+			.N(11, Say, "TOM_THANKS", true).E(12, 11, "2").E(13, 7, "3").N(14, End)
 			.E(20, 1, "1", 1).N(21, Logic, "1", f1: 1, f2: 2).N(22, Say, "TOM_HELLO", true).N(23, Say, "TOM_AGAIN", true)
-			.N(30, Choice, "TOM_CHOICE_TASK", f1: 5).N(31, Choice, "TOM_CHOICE_CHAT").N(32, Choice, "TOM_CHOICE_BYE", true)
+			.N(30, Choice, "TOM_CHOICE_TASK", f1: 5).N(31, Choice, "TOM_CHOICE_CHAT", f1: 3, f2: 1).N(32, Choice, "TOM_CHOICE_BYE", true)
 			.E(40, 3, "interact").E(41, 5, "0").E(42, 7, "1", wait: true).N(43, Say, "TOM_TASK", true).N(44, End)
 			.N(50, Say, "MYA_CHAT").E(51, 0, "5", 2).E(52, 9, "1").E(53, 7, "2", wait: true).N(54, Say, "TOM_CHAT", true).N(55, End)
 			.N(60, End)
-			.To(1, 2).If(2, 3, 20).Chain(3, 4, 5, 6, 7, 8, 9, 10, 11, 12).To(20, 21).If(21, 22, 23)
+			.To(1, 2).If(2, 3, 20).Chain(3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14).To(20, 21).If(21, 22, 23)
 			.To(22, 30, 31, 32).To(23, 30, 31, 32).Chain(30, 40, 41, 42, 43, 44).Chain(31, 50, 51, 52, 53, 54, 55).To(32, 60);
 	}
 

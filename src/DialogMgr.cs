@@ -387,18 +387,16 @@ public class DialogMgr : MonoBehaviour
             return;
         }
         var n = _currentChoiceList.Count;
-        if (n == 0)
-        {
-            return;
-        }
         if (_speakstate == Speakstate.AwaitingChoiceClick)
         {
             switch (g.name)
             {
                 case "C_1":
-                    // C_1 needs no count check: n is at least 1 after the check above.
-                    _currentObj.Choose(_currentChoiceList[0].ID);
-                    _hasChosen = true;
+                    if (n > 0)
+                    {
+                        _currentObj.Choose(_currentChoiceList[0].ID);
+                        _hasChosen = true;
+                    }
                     break;
 				case "C_2":
 					if (n > 1)

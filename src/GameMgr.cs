@@ -119,6 +119,7 @@ public class GameMgr : MonoBehaviour {
 		_gameEvents = new int[NumBitArrays];
 		
 		KyaraController.Inst.SetPosition(Vector3.zero);
+		KyaraController.Inst.OnHands(false);
 		
 		// clear the game
 		if (restartEvent != null) {
@@ -266,11 +267,9 @@ public class GameMgr : MonoBehaviour {
 			_currentgamename = loadname;
 			LoadGameMgrVars();
 
-			// Without a stored key the character's hand state is left as it was.
-			if (PlayerPrefs.HasKey(_currentgamename + "_handstand")) {
-				_handStand = PlayerPrefs.GetInt(_currentgamename + "_handstand");
-				KyaraController.Inst.OnHands(_handStand == 1);
-			}
+			// Without a stored key the character stands on her feet.
+			_handStand = PlayerPrefs.GetInt(_currentgamename + "_handstand");
+			KyaraController.Inst.OnHands(_handStand == 1);
 
 			foreach (SaveAbleClass obj in _saveList) {
 				obj.Load();

@@ -672,7 +672,7 @@ public class InputMgr : MonoBehaviour
 				if (_canSendClick)
 				{
 					ClickData click = GetClick();
-					if (click.ClickLayer != Clicklayer.Undefined)
+					if (click.ClickLayer != Clicklayer.Undefined && click.ClickLayer != Clicklayer.Player)
 					{
 						NavMeshPos pos = findNearestDestinationPoint(click.HitPoint);
 						if (pos.IsFound)

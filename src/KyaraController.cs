@@ -183,7 +183,7 @@ public class KyaraController : MonoBehaviour {
 		}
 		else {
 			float dist = Vector3.Distance(_t.position, _destination);
-	        if (!_catchBreath) {
+	        if (!_catchBreath && !_resting) {
 	            ChangeMoveMode((dist > RunDistanceThreshold) ? 0 : 1);
 			}
 	        else {

@@ -154,6 +154,10 @@ public class MainCameraAnimationController : MonoBehaviour
         //exit sequence to entry
         TextureFadeNGUI.Inst.StartFade(false, 1f);
         yield return new WaitForSeconds(1f);
+        if (MenuExitFadeOutFullyBlackEvent != null)
+        {
+            MenuExitFadeOutFullyBlackEvent();
+        }
 
         TextureFadeNGUI.Inst.StartFade(true, 1f);
 		

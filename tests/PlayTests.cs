@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -52,12 +53,20 @@ public class PlayTests : EngineTest
 		float z = PlayerPos.z;
 		Assert.False(agent.enabled);
 		Assert.True(anim.GetBool("CatchBreath"));
-		Play("wait 3");
+		// A point 8 units away, clicked during the rest, is walked to once the rest ends.
+		float x = PlayerPos.x;
+		Play(FormattableString.Invariant($"clickat {x} 0 {z - 8f}"), "wait 3");
 		Assert.True(agent.enabled);
-		Assert.True(PlayerPos.z > z + 2f);
+		Assert.Equal(1, anim.GetInteger("MoveMode"));
+		Assert.True(PlayerPos.z < z - 2f);
+		// A held press on the player moves nobody.
+		Play("wait 5", FormattableString.Invariant($"hold {x} 1 {z - 8f} 2"));
+		Near(x, z - 8f, PlayerPos);
+		Assert.Null(GameObject.Find("newmarker"));
 	}
 
-	// Clicking Tom walks to his dialog point; his and Mya's lines typewrite page by page, a choice takes its branch, the dialog ends.
+	// Clicking Tom walks to his dialog point; his and Mya's lines typewrite page by page, a choice takes its branch, the dialog ends;
+	// an exit choice left on its own is picked with C_4.
 	[Fact]
 	public void TalkWalksToTheDialogPointTypesPagesFollowsTheChoiceAndEnds()
 	{
@@ -92,6 +101,15 @@ public class PlayTests : EngineTest
 		Assert.Equal(InputMgr.InputState.Normal, State);
 		Play("clickat -8 0 4", "wait 2");
 		Near(-8f, 4f, PlayerPos);
+		// After the chat and with the task on, only the exit is left: C_1 does nothing, C_4 ends the dialog.
+		TaskMgr.inst.EnableTask(0);
+		ToChoices(2);
+		Assert.Equal("", Text("LabelC1"));
+		Assert.Equal("Goodbye.", Text("LabelC4"));
+		Play("button C_1", "wait 1.5");
+		Assert.True(DialogMgr.Active);
+		Play("button C_4", "wait 1.5");
+		Assert.False(DialogMgr.Active);
 	}
 
 	// Clicking the player opens the inventory from the zoomed view: six items a page, arrows, descriptions, back to zoomed on close.

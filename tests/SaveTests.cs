@@ -98,6 +98,7 @@ public class SaveTests : EngineTest
 		Assert.Equal(Midday, sun.color);
 		Assert.Same(dnc.SkyboxMorningMidDay, RenderSettings.skybox);
 		NewSlot();
+		Assert.Equal(dnc.MorningColor, sun.color);
 		Talk(Tom, TwoPages);
 		Play(Chat);
 		Assert.Equal(dnc.EveningColor, sun.color);
@@ -122,19 +123,23 @@ public class SaveTests : EngineTest
 		Play(Task);
 		Talk(Flower, Pick);
 		Talk(Tom, TwoPages);
+		// Tom takes the flower and Mya walks on her hands; a walk brings the menu button back after the notification.
+		Play("wait 4", Click, "wait 1", "clickat -8 0 6", "wait 2");
 		TaskMgr tasks = TaskMgr.inst;
 		InterActObject tom = Find<InterActObject>("Tom");
+		KyaraController mya = KyaraController.Inst;
 		Assert.True(tasks.IsEnabled(0) && tasks.IsCompleted(0));
 		Assert.Equal(1, PlayerPrefs.GetInt("Save slot 1_tasksdone"));
+		Assert.True(mya.IsOnHands());
 		NewSlot();
-		Assert.False(tasks.IsEnabled(0) || tasks.IsCompleted(0));
+		Assert.False(tasks.IsEnabled(0) || tasks.IsCompleted(0) || mya.IsOnHands());
 		LoadSlot(1);
 		Play("wait 2");
-		Assert.True(tasks.IsEnabled(0) && tasks.IsCompleted(0));
+		Assert.True(tasks.IsEnabled(0) && tasks.IsCompleted(0) && mya.IsOnHands());
 		Assert.Equal(1, tom.getVarValue(1));
 		LoadSlot(2);
 		Play("wait 2");
-		Assert.False(tasks.IsEnabled(0) || tasks.IsCompleted(0));
+		Assert.False(tasks.IsEnabled(0) || tasks.IsCompleted(0) || mya.IsOnHands());
 		Assert.Equal(0, tom.getVarValue(1));
 		Assert.False(InventoryMgr.Inst.HaveItem(2));
 		Assert.True(GameObject.Find("Flower").GetComponent<Collider>().enabled);
