@@ -84,7 +84,7 @@ public static class Scenes
 		k.dustClouds = Particles("Player/DustClouds", "dust");
 		Particles("Player/TeleportParticles", "teleport");
 
-		Add<Camera>("UIRootv362/UICamera", c => c.orthographic = true);
+		Add<Camera>("UIRootv362/UICamera");
 		Anim(Menu, ("MenuUp", 0.5f), ("MenuDown", 0.5f));
 		Add<MenuController>(Menu);
 		Buttons(Menu + "MenuStart", "START_Newgamebutton=New game", "START_Loadgamebutton=Load game", "START_Optionsbutton=Options", "START_Quitbutton=Quit");
@@ -371,20 +371,5 @@ public static class Scenes
 		Add<BoxCollider>(path);
 		Add<MapSphere>(path, m => m.Target = target);
 		Mesh(path + "/Marker", "mapmarker", 0f, 1f, 0f);
-	}
-}
-
-// Stands in for the events in the player's walk and run clips: a footstep every 0.4 s while the Animator's VelX shows movement.
-class FootstepEvents : MonoBehaviour
-{
-	float _t;
-
-	void Update()
-	{
-		if (GetComponent<Animator>().GetFloat("VelX") < 0.1f) { _t = 0f; return; }
-		_t += Time.deltaTime;
-		if (_t < 0.4f) return;
-		_t = 0f;
-		SendMessage("OnFootstep");
 	}
 }

@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 // The renderer's stand-in: what a player would see and hear now, one thing a line.
 public static class View
 {
-	static readonly Dictionary<AudioSource, AudioClip> heard = new Dictionary<AudioSource, AudioClip>();
+	// How many of each source's one-shot sounds were already reported.
+	static readonly Dictionary<AudioSource, int> heard = new Dictionary<AudioSource, int>();
 
 	public static void Show(TextWriter o)
 	{
@@ -52,9 +54,9 @@ public static class View
 		foreach (AudioSource a in All<AudioSource>())
 		{
 			if (a.isPlaying) o.WriteLine("sound " + a.name + " " + a.clip.name + " volume " + N(a.volume * AudioListener.volume));
-			if (a.lastOneShot != null && (!heard.TryGetValue(a, out AudioClip last) || last != a.lastOneShot))
-				o.WriteLine("sound " + a.name + " " + a.lastOneShot.name + " once");
-			heard[a] = a.lastOneShot;
+			heard.TryGetValue(a, out int n);
+			foreach (AudioClip c in a.oneShots.Skip(n).Distinct()) o.WriteLine("sound " + a.name + " " + c.name + " once");
+			heard[a] = a.oneShots.Count;
 		}
 	}
 

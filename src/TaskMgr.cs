@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TaskMgr : SaveAbleClass
 {
-	public static TaskMgr inst;
+	public static TaskMgr inst { get; private set; }
 
 	public UILabel TaskLabel;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +25,10 @@ public abstract class EngineTest : IDisposable
 	{
 		Engine.Reset();
 		File.Delete(_prefs);
+		// The game's static events outlive its objects, as in a running player; the next test starts as a new player would.
+		foreach (Type t in typeof(GameMgr).Assembly.GetTypes())
+			foreach (EventInfo e in t.GetEvents(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+				t.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
 	}
 
 	/// <summary>Builds a scene from the given objects and loads it, as a scene load does.</summary>

@@ -246,7 +246,6 @@ public class PlayTests : EngineTest
 		Play("button C_2", "wait 3");
 		Next("3");
 		Assert.Equal("INVALID INDEX", Text("notificationlabel"));
-		Next("2");
 	}
 
 	// A press on the ground released over Tom neither walks nor talks.

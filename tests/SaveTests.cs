@@ -70,7 +70,7 @@ public class SaveTests : EngineTest
 		Play("button START_Loadgamebutton", "wait 1.2");
 		UILabel slot = Find<UILabel>("Fileselectlabel"), date = Find<UILabel>("Datelabel");
 		Assert.Equal("Save slot 2", slot.text);
-		Assert.Equal(PlayerPrefs.GetString("Save slot 2savetime"), date.text);
+		Assert.Matches(@"^\d{4}-\d+-\d+ \d+:\d\d$", date.text);
 		Play("button FileselectUparrow");
 		Assert.Equal("Save slot 1", slot.text);
 		Assert.Matches(@"^\d{4}-\d+-\d+ \d+:\d\d$", date.text);

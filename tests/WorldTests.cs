@@ -144,12 +144,12 @@ public class WorldTests : EngineTest
 
 		Play("wait 1");
 		Assert.True(Camera.main.GetComponent<Animation>().IsPlaying("cam_end_game"));
-		Assert.Equal("end_music_1", music.lastOneShot.name);
+		Assert.Equal("end_music_1", music.oneShots[^1].name);
 		Assert.False(constellation.activeSelf);
 
 		Play("wait 21");
 		Assert.True(constellation.activeSelf);
-		Assert.Equal("end_music_2", music.lastOneShot.name);
+		Assert.Equal("end_music_2", music.oneShots[^1].name);
 		Near(Vector3.zero, Player);
 		Assert.False(rip.activeSelf);
 

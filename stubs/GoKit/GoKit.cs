@@ -58,21 +58,18 @@ public class GoTweenConfig
 	internal Action<AbstractGoTween> complete;
 	internal float? scaleEnd;
 	internal Vector3? positionEnd;
-	internal bool scaleRelative, positionRelative;
 
 	public GoTweenConfig setEaseType(GoEaseType easeType) { this.easeType = easeType; return this; }
 
-	public GoTweenConfig scale(float endValue, bool isRelative = false)
+	public GoTweenConfig scale(float endValue)
 	{
 		scaleEnd = endValue;
-		scaleRelative = isRelative;
 		return this;
 	}
 
 	public GoTweenConfig position(Vector3 endValue, bool isRelative = false)
 	{
 		positionEnd = endValue;
-		positionRelative = isRelative;
 		return this;
 	}
 
@@ -111,9 +108,9 @@ public class GoTween : AbstractGoTween
 			scaleFrom = target.localScale;
 			posFrom = target.position;
 			if (config.scaleEnd.HasValue)
-				scaleTo = Vector3.one * config.scaleEnd.Value + (config.scaleRelative ? scaleFrom : Vector3.zero);
+				scaleTo = Vector3.one * config.scaleEnd.Value;
 			if (config.positionEnd.HasValue)
-				posTo = config.positionEnd.Value + (config.positionRelative ? posFrom : Vector3.zero);
+				posTo = config.positionEnd.Value;
 		}
 		elapsed += dt;
 		int n = config.iterations;

@@ -77,12 +77,9 @@ public class TweenScale : UITweener
 
 public class UIPlayTween : MonoBehaviour
 {
-	public GameObject tweenTarget;
-
 	public void Play(bool forward)
 	{
-		GameObject go = tweenTarget != null ? tweenTarget : gameObject;
-		foreach (UITweener t in go.GetComponents<UITweener>()) t.Play(forward);
+		foreach (UITweener t in GetComponents<UITweener>()) t.Play(forward);
 	}
 }
 

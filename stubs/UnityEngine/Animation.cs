@@ -56,7 +56,7 @@ namespace UnityEngine
 
 		public void Stop() => _playing = null;
 
-		public bool isPlaying => _playing != null && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || Time.time - _start < _playing.length);
+		public bool isPlaying => _playing != null && Time.time - _start < _playing.length;
 
 		public bool IsPlaying(string name) => isPlaying && _playing.name == name;
 	}

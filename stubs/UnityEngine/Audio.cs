@@ -15,8 +15,8 @@ namespace UnityEngine
 		bool _playing;
 		float _start;
 
-		// The clip last given to PlayOneShot (stand-in: lets the host and tests hear what was played).
-		public AudioClip lastOneShot { get; private set; }
+		// Every clip given to PlayOneShot, in order (stand-in: lets the host and tests hear what was played).
+		public readonly System.Collections.Generic.List<AudioClip> oneShots = new System.Collections.Generic.List<AudioClip>();
 
 		// A source plays its clip's length (looping or length 0: until Stop) while it stays enabled on an active object.
 		public bool isPlaying => _playing && enabled && gameObject.activeInHierarchy
@@ -28,8 +28,8 @@ namespace UnityEngine
 		}
 
 		public void Play() { _playing = clip != null; _start = Time.time; }
-		public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
-		public void PlayOneShot(AudioClip clip, float volumeScale) => lastOneShot = clip;
+		public void PlayOneShot(AudioClip clip) => oneShots.Add(clip);
+		public void PlayOneShot(AudioClip clip, float volumeScale) => oneShots.Add(clip);
 	}
 
 	public class AudioListener : Behaviour

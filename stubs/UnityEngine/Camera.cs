@@ -1,10 +1,9 @@
-// Stand-in for UnityEngine's Camera: a perspective or orthographic projection from its transform onto its screen rect.
+// Stand-in for UnityEngine's Camera: a perspective projection from its transform onto its screen rect.
 namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f, nearClipPlane = 0.3f, orthographicSize = 5f;
-		public bool orthographic;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		public static Camera main
@@ -19,15 +18,14 @@ namespace UnityEngine
 
 		public float aspect => rect.width * Screen.width / (rect.height * Screen.height);
 
-		// Half the view's height and width at distance 1 (perspective) or in world units (orthographic).
-		float HalfH => orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+		// Half the view's height and width at distance 1.
+		float HalfH => Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 		float HalfW => HalfH * aspect;
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float d = orthographic ? 1f : l.z;
-			return ViewportToScreenPoint(new Vector3(0.5f + 0.5f * l.x / (d * HalfW), 0.5f + 0.5f * l.y / (d * HalfH), l.z));
+			return ViewportToScreenPoint(new Vector3(0.5f + 0.5f * l.x / (l.z * HalfW), 0.5f + 0.5f * l.y / (l.z * HalfH), l.z));
 		}
 
 		public Vector3 ScreenToViewportPoint(Vector3 position) =>
@@ -40,9 +38,7 @@ namespace UnityEngine
 		{
 			Vector3 v = ScreenToViewportPoint(position);
 			Vector3 off = new Vector3((2f * v.x - 1f) * HalfW, (2f * v.y - 1f) * HalfH, 0f);
-			Quaternion q = transform.rotation;
-			if (orthographic) return new Ray(transform.position + q * off, q * Vector3.forward);
-			return new Ray(transform.position, (q * (off + Vector3.forward)).normalized);
+			return new Ray(transform.position, (transform.rotation * (off + Vector3.forward)).normalized);
 		}
 	}
 }

@@ -41,7 +41,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			MethodInfo m = Engine.Find(GetType(), methodName, value != null ? 1 : 0);
-			if (m == null && value == null) m = Engine.Find(GetType(), methodName, 1);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			object[] args = m.GetParameters().Length == 1 ? new[] { value } : null;
 			return Engine.StartRoutine(this, (IEnumerator)m.Invoke(this, args), methodName);

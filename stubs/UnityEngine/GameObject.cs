@@ -93,17 +93,6 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			if (name.Contains("/"))
-			{
-				string[] parts = name.Trim('/').Split(new[] { '/' }, 2);
-				foreach (GameObject g in Engine.objects)
-					if (g.transform.parent == null && g.name == parts[0] && g.activeInHierarchy)
-					{
-						Transform t = parts.Length > 1 ? g.transform.Find(parts[1]) : g.transform;
-						if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-					}
-				return null;
-			}
 			foreach (GameObject g in Engine.objects)
 				if (g.name == name && g.activeInHierarchy) return g;
 			return null;

@@ -23,8 +23,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			GameObject src = original is Component oc ? oc.gameObject : original as GameObject;
-			if (src == null) return null;
+			var src = (GameObject)original;
 			var map = new Dictionary<Object, Object>();
 			GameObject copy = CloneTree(src, null, map);
 			copy.name = src.name + "(Clone)";
@@ -33,7 +32,7 @@ namespace UnityEngine
 			foreach (Object o in map.Values)
 				if (o is Component c && !(c is Transform)) Remap(c, map);
 			Engine.AwakeTree(copy);
-			return original is Component ? map[original] : copy;
+			return copy;
 		}
 
 		static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)

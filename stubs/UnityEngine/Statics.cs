@@ -86,7 +86,7 @@ namespace UnityEngine
 				string[] p = line.Split('\t');
 				if (p.Length != 3) continue;
 				string key = Unescape(p[1]), v = Unescape(p[2]);
-				values[key] = p[0] == "i" ? (object)int.Parse(v) : p[0] == "f" ? (object)float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : v;
+				values[key] = p[0] == "i" ? (object)int.Parse(v) : v;
 			}
 		}
 
@@ -96,9 +96,8 @@ namespace UnityEngine
 			var sb = new StringBuilder();
 			foreach (var kv in values)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string v = kv.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString();
-				sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(v)).Append('\n');
+				string type = kv.Value is int ? "i" : "s";
+				sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(kv.Value.ToString())).Append('\n');
 			}
 			File.WriteAllText(Engine.prefsFile, sb.ToString());
 		}
@@ -127,7 +126,7 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public static class Screen
@@ -135,7 +134,7 @@ namespace UnityEngine
 		static readonly Resolution[] list = { Res(800, 600), Res(1024, 768), Res(1280, 720), Res(1920, 1080) };
 		static Resolution current = Res(1280, 720);
 
-		static Resolution Res(int w, int h) { return new Resolution { width = w, height = h, refreshRate = 60 }; }
+		static Resolution Res(int w, int h) { return new Resolution { width = w, height = h }; }
 
 		public static int width { get { return current.width; } }
 		public static int height { get { return current.height; } }
@@ -216,12 +215,11 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RangeAttribute : Attribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
 
-	public enum Space { World, Self }
-	public enum WrapMode { Loop = 2, PingPong = 4, Clamp = 1 }
+	public enum Space { World }
+	public enum WrapMode { Clamp = 1 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public enum KeyCode

@@ -73,11 +73,9 @@ namespace UnityEngine
 			return t;
 		}
 
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
+		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
 		{
-			Quaternion q = Quaternion.Euler(xAngle, yAngle, zAngle);
-			if (relativeTo == Space.World) rotation = q * rotation;
-			else localRotation = localRotation * q;
+			rotation = Quaternion.Euler(xAngle, yAngle, zAngle) * rotation;
 		}
 
 		public void LookAt(Transform target) { LookAt(target.position); }
