@@ -31,18 +31,6 @@ public abstract class EngineTest : IDisposable
 				t.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
 	}
 
-	/// <summary>Builds a scene from the given objects and loads it, as a scene load does.</summary>
-	protected static void Load(Action build)
-	{
-		Engine.RegisterScene("test", build);
-		Engine.LoadScene("test");
-	}
-
-	protected static void Run(float seconds)
-	{
-		for (int i = 0; i < Mathf.RoundToInt(seconds * 30f); i++) Engine.Frame();
-	}
-
 	/// <summary>Runs host commands, as the host runs typed lines.</summary>
 	protected static void Play(params string[] commands)
 	{

@@ -49,7 +49,8 @@ public class PlayTests : EngineTest
 		Play("hold -10 0 16 5");
 		Assert.True(PlayerPos.z > 25f);
 		Assert.True(agent.enabled);
-		Run(6.5f);
+		// The button stays down for 6.5 s more.
+		for (int i = 0; i < 195; i++) Engine.Frame();
 		float z = PlayerPos.z;
 		Assert.False(agent.enabled);
 		Assert.True(anim.GetBool("CatchBreath"));

@@ -7,7 +7,8 @@ public class GameMgrFlagTests : EngineTest
 	public void FlagsSetClearAndStayInsideTheirIndexRange()
 	{
 		GameMgr mgr = null;
-		Load(() => mgr = new GameObject("GameMgr").AddComponent<GameMgr>());
+		Engine.RegisterScene("test", () => mgr = new GameObject("GameMgr").AddComponent<GameMgr>());
+		Engine.LoadScene("test");
 
 		mgr.EnableBit(0);
 		mgr.EnableBit(GameMgr.EventMaxIndex);

@@ -67,7 +67,7 @@ public class GoTweenConfig
 		return this;
 	}
 
-	public GoTweenConfig position(Vector3 endValue, bool isRelative = false)
+	public GoTweenConfig position(Vector3 endValue, bool isRelative)
 	{
 		positionEnd = endValue;
 		return this;

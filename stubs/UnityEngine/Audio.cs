@@ -1,4 +1,6 @@
 // Stand-in for UnityEngine's AudioSource, AudioClip and AudioListener: playback state only; no sound is made.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -16,7 +18,7 @@ namespace UnityEngine
 		float _start;
 
 		// Every clip given to PlayOneShot, in order (stand-in: lets the host and tests hear what was played).
-		public readonly System.Collections.Generic.List<AudioClip> oneShots = new System.Collections.Generic.List<AudioClip>();
+		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 
 		// A source plays its clip's length (looping or length 0: until Stop) while it stays enabled on an active object.
 		public bool isPlaying => _playing && enabled && gameObject.activeInHierarchy
