@@ -362,6 +362,9 @@ public class InputMgr : MonoBehaviour
 		else
 		{
 			_inputstate = InputState.Normal;			
+			_navState = NavState.NotMoving;
+			StopCoroutine("UpdateMenuButton");
+			StartCoroutine("UpdateMenuButton");
 		}
 	}
 

@@ -123,8 +123,12 @@ public class SaveTests : EngineTest
 		Play(Task);
 		Talk(Flower, Pick);
 		Talk(Tom, TwoPages);
-		// Tom takes the flower and Mya walks on her hands; a walk brings the menu button back after the notification.
-		Play("wait 4", Click, "wait 1", "clickat -8 0 6", "wait 2");
+		// Tom takes the flower and Mya walks on her hands; once the notification is clicked away the menu button is back.
+		Play("wait 4", Click, "wait 1");
+		Assert.Equal(-300f, GameObject.Find("MenuButton").transform.localPosition.y);
+		Play("button MenuButton", "wait 1");
+		Assert.Equal(InputMgr.InputState.MenuLook, State);
+		Play("button RST_Resumegamebutton", "wait 2");
 		TaskMgr tasks = TaskMgr.inst;
 		InterActObject tom = Find<InterActObject>("Tom");
 		KyaraController mya = KyaraController.Inst;
