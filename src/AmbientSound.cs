@@ -58,6 +58,8 @@ public class AmbientSound : MonoBehaviour
 	
 	public void Resume()
 	{
+		// Ends a fade-out still running from Pause, and the DoWork it would stop.
+		StopAllCoroutines();
 		StartCoroutine(DoWork());
 		StartCoroutine(Fade(true));
 	}

@@ -170,7 +170,6 @@ public class DialogMgr : MonoBehaviour
         _canStartDialog = false;
         Active = false;
         _speakstate = Speakstate.Nothing;
-        _currentObj = null;
         StopAllCoroutines();
         StartCoroutine(MovePanelOut());
     }
@@ -434,6 +433,7 @@ public class DialogMgr : MonoBehaviour
 		// has ended.
 		if (exitdialogEvent != null)
 			exitdialogEvent(false, _currentObj, _kyarapos);
+		_currentObj = null;
 
         yield return new WaitForEndOfFrame();
         NGUITools.SetActive(_inGameDialogGameObject, false);

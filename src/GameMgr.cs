@@ -150,7 +150,7 @@ public class GameMgr : MonoBehaviour {
 
 		// With no game active before, nothing is reloaded and the current name stays on the
 		// deleted slot.
-		if (oldname == string.Empty) {
+		if (string.IsNullOrEmpty(oldname)) {
 			return;
 		}
 
@@ -244,9 +244,10 @@ public class GameMgr : MonoBehaviour {
 
 	public void Save() {
 		if (KyaraController.Inst.IsOnHands()) {
-			// Only sets the key; a later save off hands leaves the stored 1 in place until Clear
-			// deletes it.
 			PlayerPrefs.SetInt(_currentgamename + "_handstand", 1);
+		}
+		else {
+			PlayerPrefs.DeleteKey(_currentgamename + "_handstand");
 		}
 
 		SetSaveTime();

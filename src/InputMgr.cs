@@ -345,11 +345,15 @@ public class InputMgr : MonoBehaviour
 
 	/// <summary>
 	/// Saves the current state for later, though OnNotificationOver picks Normal or InDialog from
-	/// DialogMgr.Active, not from this saved value.
+	/// DialogMgr.Active, not from this saved value. Over the inventory the state saved by
+	/// OpenInventory is kept for the close button.
 	/// </summary>
 	private void OnDisplayNotification()
 	{
-		_lastinputstate = _inputstate;
+		if (_inputstate != InputState.ShowInventory)
+		{
+			_lastinputstate = _inputstate;
+		}
 		_inputstate = InputState.Notification;
 	}
 
@@ -675,7 +679,7 @@ public class InputMgr : MonoBehaviour
 				if (_canSendClick)
 				{
 					ClickData click = GetClick();
-					if (click.ClickLayer != Clicklayer.Undefined && click.ClickLayer != Clicklayer.Player)
+					if (click.ClickLayer != Clicklayer.Undefined && click.ClickLayer != Clicklayer.Player && click.ClickLayer != Clicklayer.Map)
 					{
 						NavMeshPos pos = findNearestDestinationPoint(click.HitPoint);
 						if (pos.IsFound)

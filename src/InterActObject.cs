@@ -202,11 +202,15 @@ public class InterActObject : SaveAbleClass
         string savestring = serializeVars();
         _keyString = GetSaveKey();
             
-        // An empty string is never written, so a stored entry from an earlier save stays in place
-        // when every variable is zero.
+        // An empty string is never written; when every variable is zero the stored entry from an
+        // earlier save is deleted instead.
         if (savestring != string.Empty) 
         {
             PlayerPrefs.SetString(_keyString, savestring);
+        }
+        else
+        {
+            PlayerPrefs.DeleteKey(_keyString);
         }
     }
     

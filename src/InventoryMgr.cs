@@ -166,6 +166,7 @@ public class InventoryMgr : SaveAbleClass
         // The last page index starts at zero. For example, 7 items give 2 pages, so the last index
         // is 1.
         _curMaxPage = GetCurrentMaxPages() - 1;
+        _currentPage = Mathf.Clamp(_currentPage, 0, (int)_curMaxPage);
         // This stops any page animation in progress, so two runs never fight over the same tweens.
         StopAllCoroutines();
         StartCoroutine(UpdateCurrentPage(true));

@@ -74,9 +74,9 @@ public class KyaraController : MonoBehaviour {
 	
 	/// <summary>
 	/// Move modes: 0 runs, 1 walks, 2 walks on hands; the animator's MoveMode takes the same
-	/// numbers.
+	/// numbers. It starts at -1, no mode, so the first ChangeMoveMode always applies its speed.
 	/// </summary>
-	private int _moveMode;
+	private int _moveMode = -1;
 	private bool _onHands;
 	private bool _catchBreath;
 	private float _fatigue;
@@ -266,7 +266,7 @@ public class KyaraController : MonoBehaviour {
 
 	public void OnHands(bool enable) {
 		_onHands = enable;
-		ChangeMoveMode(2);
+		ChangeMoveMode(enable ? 2 : 1);
 	}
 
 	/// <summary>
@@ -402,7 +402,10 @@ public class KyaraController : MonoBehaviour {
 						ArrivedAtTarget();
 					}
 
-					StartCoroutine("RandomizeIdle");
+					// A stop to catch breath is no idle: movement resumes after the rest.
+					if (!_resting) {
+						StartCoroutine("RandomizeIdle");
+					}
 	            }
 			}
 			else {

@@ -78,6 +78,8 @@ public class UINotifications : MonoBehaviour
             DisplayNotificationAction();
         //fall back to a marker text if the key has no value
         _notificationString = LanguageManager.Instance.GetTextValue(key) ?? "INVALID KEY";
+        // A notification shown by key has no index.
+        _currentNotification = -1;
         StartCoroutine(DisplaySequence());
     }
 

@@ -60,8 +60,11 @@ public class PlayTests : EngineTest
 		Assert.True(agent.enabled);
 		Assert.Equal(1, anim.GetInteger("MoveMode"));
 		Assert.True(PlayerPos.z < z - 2f);
+		// The stop to rest starts no idle variation: 10.5 s after the click, 10 s have not passed since the arrival.
+		Play("wait 7.5");
+		Assert.Equal(0, anim.GetInteger("RandomIdle"));
 		// A held press on the player moves nobody.
-		Play("wait 5", FormattableString.Invariant($"hold {x} 1 {z - 8f} 2"));
+		Play(FormattableString.Invariant($"hold {x} 1 {z - 8f} 2"));
 		Near(x, z - 8f, PlayerPos);
 		Assert.Null(GameObject.Find("newmarker"));
 	}
@@ -72,6 +75,8 @@ public class PlayTests : EngineTest
 	public void TalkWalksToTheDialogPointTypesPagesFollowsTheChoiceAndEnds()
 	{
 		NewGame();
+		InterActObject ended = null;
+		DialogMgr.exitdialogEvent += (start, iao, pos) => ended = iao;
 		TalkToTom("3.5");
 		Near(-8f, 10f, PlayerPos);
 		Assert.Equal(InputMgr.InputState.InDialog, State);
@@ -98,6 +103,7 @@ public class PlayTests : EngineTest
 		Assert.Equal("My mood is 5 out of five. Thank you for asking.", Text("LabelSay"));
 		Next("1.5");
 		Assert.False(DialogMgr.Active);
+		Assert.Same(Tom, ended);
 		Assert.Null(GameObject.Find("dialogPanel2"));
 		Assert.Equal(InputMgr.InputState.Normal, State);
 		Play("clickat -8 0 4", "wait 2");
@@ -138,6 +144,14 @@ public class PlayTests : EngineTest
 		Play("hover button7 off", "button inventory_close_btn", "wait 1");
 		Assert.Equal("", Text("Itemdescriptionlabel"));
 		Assert.Equal(Vector3.zero, Find<Transform>("Inventory_Root").localScale);
+		Assert.Equal(InputMgr.InputState.Zoomed, State);
+		// With items 6 and 7 gone the second page is gone too; a notification shown and clicked away leaves the close button working.
+		InventoryMgr.Inst.DisableItem(6);
+		InventoryMgr.Inst.DisableItem(7);
+		Play("clickat 0 1 0", "wait 1");
+		Assert.NotNull(GameObject.Find("inventoryitem5"));
+		UINotifications.Inst.DisplayNotification(1);
+		Play("wait 6", "click 640 360", "wait 1", "button inventory_close_btn", "wait 1");
 		Assert.Equal(InputMgr.InputState.Zoomed, State);
 	}
 
@@ -210,6 +224,12 @@ public class PlayTests : EngineTest
 		Assert.Equal(InputMgr.InputState.InDialog, State);
 		Play("wait 1");
 		Assert.StartsWith("I lost", Text("LabelSay"));
+		// One shown by key after it does not report its index.
+		int shown = 1;
+		UINotifications.NotificationFullyOpaqueEvent += n => shown = n;
+		UINotifications.Inst.DisplayNotification("TOM_TASK");
+		Play("wait 2");
+		Assert.Equal(-1, shown);
 	}
 
 	// An event that cannot parse its number is skipped; the variable test then takes its false link.

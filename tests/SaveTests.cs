@@ -137,10 +137,16 @@ public class SaveTests : EngineTest
 		Assert.True(mya.IsOnHands());
 		NewSlot();
 		Assert.False(tasks.IsEnabled(0) || tasks.IsCompleted(0) || mya.IsOnHands());
+		Assert.Equal(1, mya.GetComponent<Animator>().GetInteger("MoveMode"));
 		LoadSlot(1);
 		Play("wait 2");
 		Assert.True(tasks.IsEnabled(0) && tasks.IsCompleted(0) && mya.IsOnHands());
 		Assert.Equal(1, tom.getVarValue(1));
+		// Saved again on her feet and with Tom's variables back at zero, the slot loads so (checked at the end).
+		mya.OnHands(false);
+		foreach (TorneVan.varMap v in tom.varList) v.value = 0;
+		tom.Save();
+		GameMgr.Inst.Save();
 		LoadSlot(2);
 		Play("wait 2");
 		Assert.False(tasks.IsEnabled(0) || tasks.IsCompleted(0) || mya.IsOnHands());
@@ -148,5 +154,9 @@ public class SaveTests : EngineTest
 		Assert.False(InventoryMgr.Inst.HaveItem(2));
 		Assert.True(GameObject.Find("Flower").GetComponent<Collider>().enabled);
 		Assert.NotEqual(Vector3.zero, GameObject.Find("FlowerMesh").transform.localScale);
+		LoadSlot(1);
+		Play("wait 2");
+		Assert.False(mya.IsOnHands());
+		Assert.Equal(0, tom.getVarValue(1));
 	}
 }
