@@ -41,7 +41,9 @@ public class WorldTests : EngineTest
 
 		Play("scroll -1", "scroll 1", "wait 1.1");
 		Assert.True(Shown("Map"));
-		Play("scroll 1", "wait 1.1");
+		// A sphere held while the map goes away moves nobody.
+		Play("scroll 1", At("hold", GameObject.Find("VillageSphere").transform.position) + " 0.9", "wait 0.2");
+		Near(new Vector3(6f, 0f, -6f), Player);
 		Assert.False(Shown("Map") || Shown("kyaramarker"));
 		Assert.Equal(InputMgr.InputState.Normal, State);
 	}
