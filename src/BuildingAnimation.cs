@@ -62,7 +62,7 @@ public class BuildingAnimation : MonoBehaviour
         
 		_anim.Play(_objName+"disappear");
 		
-		if (UseCollider)
+		if (UseCollider && _col != null)
 		{
 			// Cancels a pending re-enable, so leaving and re-entering within 0.5 seconds keeps the
 			// collider off.
@@ -83,7 +83,7 @@ public class BuildingAnimation : MonoBehaviour
 		
 		_anim.Play(_objName+"appear");  
 		
-		if (UseCollider)
+		if (UseCollider && _col != null)
 		{
 			// Started by name so that StopCoroutine on entry can cancel it.
 			StartCoroutine("DelayedColliderEnable");
