@@ -146,7 +146,9 @@ public class InputMgr : MonoBehaviour
 			_markerInstance = marker.transform;
 			_markercontroller = marker.GetComponentInChildren<MarkerController>();
 			// The marker starts at y=100 on Hiddenlayer and is moved to NormalLayer on its first
-			// ground click.
+			// ground click or held walk.
+			Hiddenlayer = LayerMask.NameToLayer("Invisible");
+			NormalLayer = marker.layer;
 			marker.layer = Hiddenlayer;
 		}
 
@@ -684,6 +686,7 @@ public class InputMgr : MonoBehaviour
 						NavMeshPos pos = findNearestDestinationPoint(click.HitPoint);
 						if (pos.IsFound)
 						{
+							((Component)_markerInstance).gameObject.layer = NormalLayer;
 							_markercontroller.ShowMarker(pos.Pos);
 							if (GotoTargetAction != null)
 							{
