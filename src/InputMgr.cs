@@ -624,7 +624,7 @@ public class InputMgr : MonoBehaviour
 						switch (click.ClickLayer)
 						{
 							case Clicklayer.Ground:
-								((Component)_markerInstance).gameObject.layer = NormalLayer;
+								_markerInstance.gameObject.layer = NormalLayer;
 								NavMeshPos pos = findNearestDestinationPoint(click.HitPoint);
 								if (pos.IsFound)
 								{
@@ -686,7 +686,7 @@ public class InputMgr : MonoBehaviour
 						NavMeshPos pos = findNearestDestinationPoint(click.HitPoint);
 						if (pos.IsFound)
 						{
-							((Component)_markerInstance).gameObject.layer = NormalLayer;
+							_markerInstance.gameObject.layer = NormalLayer;
 							_markercontroller.ShowMarker(pos.Pos);
 							if (GotoTargetAction != null)
 							{
@@ -747,7 +747,7 @@ public class InputMgr : MonoBehaviour
 					else
 					{
 						_manipulateState = ManipulatorState.Nothing;
-						SetManipulatorAction(_manipulateState, (Vector3)Vector2.zero, UpdateType.End);
+						SetManipulatorAction(_manipulateState, Vector3.zero, UpdateType.End);
 					}
 					break;
 				}
