@@ -117,19 +117,19 @@ public class InventoryMgr : SaveAbleClass
         if (InvalidIndex(item)) { return; }
         // Bit n stands for item n, so items 0 to 30 fit in one saved int. For example, holding
         // items 0 and 3 gives 9. Every change is saved at once.
-        _inv ^= (1 << (item & 0x1F));
+        _inv ^= (1 << item);
         Save();
     }
     
     public void EnableItem(int item) {
         if (InvalidIndex(item)) { return; }
-        _inv |= (1 << (item & 0x1F));
+        _inv |= (1 << item);
         Save();
     }
     
     public void DisableItem(int item) {
         if (InvalidIndex(item)) { return; }
-        _inv &= ~(1 << (item & 0x1F));
+        _inv &= ~(1 << item);
         Save();
     }
     
@@ -139,8 +139,8 @@ public class InventoryMgr : SaveAbleClass
     }
     
     bool InvalidIndex(int num) {
-        // Only 0 to 30 pass, so the masks above never touch the sign bit.
-        return (num < 0 || num > 0x1F - 1);
+        // Only 0 to 30 pass, so the shifts above never touch the sign bit.
+        return (num < 0 || num > 30);
     }
 
     #region UpdateUI

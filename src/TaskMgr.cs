@@ -49,7 +49,7 @@ public class TaskMgr : SaveAbleClass
 
 	bool InvalidIndex(int num)
 	{
-		return (num < 0 || num > 0x1F - 1);
+		return (num < 0 || num > 30);
 	}
 
 	/// <summary>
@@ -58,7 +58,7 @@ public class TaskMgr : SaveAbleClass
 	public void Refresh()
 	{
 		string s = string.Empty;
-		for (int i = 0; i < 0x1F; i++) {
+		for (int i = 0; i < 31; i++) {
 			if (IsEnabled(i) && !IsCompleted(i)) {
 				s += (s.Length > 0 ? "\n" : string.Empty)
 					+ (SmartLocalization.LanguageManager.Instance.GetTextValue("TASK_DESC_" + i) ?? "INVALID KEY (" + i + ")");
