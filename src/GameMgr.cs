@@ -111,9 +111,8 @@ public class GameMgr : MonoBehaviour {
 		_saveGameNameList.Add(_currentgamename);
 		SaveGameList();
 
-		var listenres = _saveList.GetEnumerator();
-		while (listenres.MoveNext()) {
-			listenres.Current.Clear();
+		foreach (SaveAbleClass obj in _saveList) {
+			obj.Clear();
 		}
 		
 		_gameEvents = new int[NumBitArrays];
@@ -141,9 +140,8 @@ public class GameMgr : MonoBehaviour {
 		_saveGameNameList.Remove(gname);
 		SaveGameList();
 		// clear the game's stuff
-		var listenres = _saveList.GetEnumerator();
-		while (listenres.MoveNext()) {
-			listenres.Current.Clear();
+		foreach (SaveAbleClass obj in _saveList) {
+			obj.Clear();
 		}
 
 		Clear();
@@ -326,11 +324,11 @@ public class GameMgr : MonoBehaviour {
 	}
 
 	void EnableBit(int index, int eventIndex) {
-		_gameEvents[eventIndex] |= (1 << (index & 31));
+		_gameEvents[eventIndex] |= (1 << index);
 	}
 	
 	void DisableBit(int index, int eventIndex) {
-		_gameEvents[eventIndex] &= ~(1 << (index & 31));
+		_gameEvents[eventIndex] &= ~(1 << index);
 	}
 	
 	bool IsEnabled(int index, int eventIndex) {
