@@ -505,9 +505,8 @@ public class DialogMgr : MonoBehaviour
     {
         if (isNpc)
         {
-            var a = _currentObj.transform.position;
             _inGameDialogGameObject.transform.position = CalculateBubblePos(true);
-            }
+        }
         else
         {
             _inGameDialogGameObject.transform.position = CalculateBubblePos(false);
@@ -568,11 +567,11 @@ public class DialogMgr : MonoBehaviour
     {
         var npcRenderers = _currentObj.gameObject.GetComponentsInChildren<Renderer>();
         _npcYmax = 0;
-	    foreach (var i in npcRenderers)
+	    foreach (var r in npcRenderers)
 	    {
-	        if (i.gameObject.layer != LayerMask.NameToLayer("Invisible"))
+	        if (r.gameObject.layer != LayerMask.NameToLayer("Invisible"))
 	        {
-	            _npcYmax = Mathf.Max(_npcYmax, i.bounds.max.y);
+	            _npcYmax = Mathf.Max(_npcYmax, r.bounds.max.y);
 	        }  
 	    }
         _npcYmax += _npcYOffset;
