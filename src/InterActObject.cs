@@ -628,7 +628,7 @@ public class InterActObject : SaveAbleClass
                 
             case dialognodetype.LOGIC:
 
-                int _value = 0;
+                int varValue = 0;
 
                 bool b = false;
                 // Comparison types 0 to 5 test variable fieldIndex1 against the number in string1.
@@ -636,7 +636,7 @@ public class InterActObject : SaveAbleClass
                 // string1.
                 if (dn.fieldIndex2 < 6)
                 {
-                    _value = getVarValue(dn.fieldIndex1);
+                    varValue = getVarValue(dn.fieldIndex1);
                 }
                 
                 if (!int.TryParse(dn.string1, out temp)) 
@@ -648,14 +648,14 @@ public class InterActObject : SaveAbleClass
                 switch (dn.fieldIndex2) 
                 {
                     case 0:
-                        if (_value < temp) 
+                        if (varValue < temp) 
                         {
                             b = true;
                         }			
                     break;
                     
                     case 1:	
-                        if (_value <= temp) 
+                        if (varValue <= temp) 
                         {
                             b = true;
                         }
@@ -663,28 +663,28 @@ public class InterActObject : SaveAbleClass
                     break;
                     
                     case 2:
-                        if (_value == temp) 
+                        if (varValue == temp) 
                         {
                             b = true;
                         }
                     break;
                     
                     case 3:
-                        if (_value >= temp) 
+                        if (varValue >= temp) 
                         {
                             b = true;
                         }
                     break;
                     
                     case 4:
-                        if (_value > temp) 
+                        if (varValue > temp) 
                         {
                             b = true;
                         }
                     break;
                     
                     case 5:
-                        if (_value != temp) 
+                        if (varValue != temp) 
                         {
                             b = true;
                         }
@@ -803,8 +803,8 @@ public class InterActObject : SaveAbleClass
                     if (_testnode.get_type() == dialognodetype.SPEAK
                         && children[0].get_type() == dialognodetype.USERCHOICE) 
                     {
-                        this._firstSpeakerIsNpc = false;
-                        this._testHasDialog = true;
+                        _firstSpeakerIsNpc = false;
+                        _testHasDialog = true;
                         return;
                     }
 
@@ -838,7 +838,7 @@ public class InterActObject : SaveAbleClass
                     // the player's choices.
                     if (_testnode.get_type() == dialognodetype.SPEAK) 
                     {
-                        this._testHasDialog = true;
+                        _testHasDialog = true;
                         _firstSpeakerIsNpc = _testnode.bool1;
                     }
                     else 
@@ -952,7 +952,7 @@ public class InterActObject : SaveAbleClass
             }
         }
         
-        Debug.LogError("unfound var index: " + id + ", " + this.gameObject.name);
+        Debug.LogError("unfound var index: " + id + ", " + gameObject.name);
         return null;
     }
 

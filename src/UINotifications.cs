@@ -42,12 +42,12 @@ public class UINotifications : MonoBehaviour
     {
         if (Inst == null)
         {
-            Debug.Log("instance created  " + this.GetType());
+            Debug.Log("instance created  " + GetType());
             Inst = this;
         }
         else
         {
-            Debug.LogWarning("there can only be one instance of " + this.GetType());
+            Debug.LogWarning("there can only be one instance of " + GetType());
         }
 
         _go = GameObject.Find("notifications");
