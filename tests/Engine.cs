@@ -7,8 +7,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from an empty engine with PlayerPrefs in a temporary file. Job tests load the host's
-/// scenes as the host does and play them with the host's commands.
+/// Each test starts from an empty engine with PlayerPrefs in a temporary file. Tests that play the game
+/// load the host's scenes as the host does and play them with the host's commands.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
